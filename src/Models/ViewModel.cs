@@ -28,7 +28,7 @@ namespace EPiServerXFormSearchGadget.Models {
         public IEnumerable<PropertyBag> Results;
         public int ResultCount;
 
-        public static ViewModel Create(DynamicDataStoreFactory storeFactory, Settings settings, Guid? formId) {
+        public static ViewModel Create(DynamicDataStoreFactory storeFactory, Settings settings, Guid? formId = null) {
             var viewModel = new ViewModel();
 
             // When no XForms store exists, all lists stay empty and SelectedFormId stays
