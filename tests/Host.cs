@@ -13,7 +13,7 @@ using EPiServerXFormSearchGadget.Controllers;
 
 namespace EPiServerXFormSearchGadget.Tests
 {
-    /// <summary>Composes the controller as the host does, over fresh in-memory stores.</summary>
+    /// <summary>Composes the controller as the host does, over fresh in-memory stores that hold the Forms.</summary>
     public class Host : CompositionControllerFactory
     {
         public static readonly Guid GadgetId = Guid.NewGuid();
@@ -26,6 +26,7 @@ namespace EPiServerXFormSearchGadget.Tests
         private static CompositionContainer Container()
         {
             DynamicDataStoreFactory.Instance = new DynamicDataStoreFactory();
+            Forms.Add();
             var container = new CompositionContainer();
             container.ComposeExportedValue(DynamicDataStoreFactory.Instance);
             return container;
