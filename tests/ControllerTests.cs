@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web.Mvc;
 using EPiServerXFormSearchGadget.Controllers;
 using EPiServerXFormSearchGadget.Models;
 using Xunit;
