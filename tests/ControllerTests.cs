@@ -89,11 +89,14 @@ namespace EPiServerXFormSearchGadget.Tests
         [Fact]
         public void CreateXmlWritesAResultElementAPost()
         {
+            Forms.Post("2026-11-04 00:00:00", "bob", "Bob", null, "red", "events");
             Search("CreateXml", "name_#_SearchRequirement", "=", "name_#_Input", "Bob");
 
             Assert.EndsWith(
                 "<results><result><name>Bob</name><message>Hello</message><colour>blue</colour><topics>news</topics>" +
-                "<Meta_DatePosted>2026-11-01T23:59:59</Meta_DatePosted><Meta_UserName>bob</Meta_UserName></result></results>",
+                "<Meta_DatePosted>2026-11-01T23:59:59</Meta_DatePosted><Meta_UserName>bob</Meta_UserName></result>" +
+                "<result><name>Bob</name><message></message><colour>red</colour><topics>events</topics>" +
+                "<Meta_DatePosted>2026-11-04T00:00:00</Meta_DatePosted><Meta_UserName>bob</Meta_UserName></result></results>",
                 host.Output.ToString());
         }
 

@@ -43,7 +43,7 @@ namespace EPiServerXFormSearchGadget.Tests
             DynamicDataStoreFactory.Instance.GetOrCreateStore("XForms").Save(form);
         }
 
-        private static void Post(string posted, string user, string name, string message, string colour, string topics)
+        public static void Post(string posted, string user, string name, string message, string colour, string topics)
         {
             var post = new PropertyBag();
             post["Meta_DatePosted"] = DateTime.Parse(posted);

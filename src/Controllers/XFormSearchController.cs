@@ -313,12 +313,12 @@ namespace EPiServerXFormSearchGadget.Controllers
             //Write out the CSV Header
             StringBuilder sb = new StringBuilder();
             foreach (InputControlDescriptor c in model.SelectedFormFields) {
-                // A delimiter is written before every name, and the Remove that follows drops one
-                // leading character. With fields a and b and ",", the text ,"a","b" becomes
+                // A delimiter is written before every name, and the Remove that follows drops the
+                // leading delimiter. With fields a and b and ",", the text ,"a","b" becomes
                 // "a","b".
                 sb.AppendFormat("{0}\"{1}\"", (settings.CsvDelimiter ?? ","), c.Name);
             }
-            sb.Remove(0, 1);
+            sb.Remove(0, (settings.CsvDelimiter ?? ",").Length);
             sb.Append("\r\n");
             Response.Write(sb.ToString());
             sb.Length = 0;
@@ -337,11 +337,11 @@ namespace EPiServerXFormSearchGadget.Controllers
                         // quotes are doubled, so He said "hi" is written as "He said ""hi""".
                         sb.AppendFormat("{0}\"{1}\"", (settings.CsvDelimiter ?? ","), Convert.ToString(result[c.Name]).Replace("\"", "\"\""));
                     }
-                    sb.Remove(0, 1);
+                    sb.Remove(0, (settings.CsvDelimiter ?? ",").Length);
                     sb.Append("\r\n");
                     Response.Write(sb.ToString());
                     // Resetting Length reuses the builder for the next row, so the
-                    // leading-delimiter Remove above only ever strips this row's first character.
+                    // leading-delimiter Remove above only ever strips this row's own delimiter.
                     sb.Length = 0;
                 }
                 skip += results.Count();
@@ -373,7 +373,7 @@ namespace EPiServerXFormSearchGadget.Controllers
                             // Each selected field's name becomes the element name, so a result
                             // reads like <result><firstName>…</firstName></result>.
                             w.WriteStartElement(c.Name);
-                            w.WriteValue(result[c.Name]);
+                            w.WriteValue(result[c.Name] ?? String.Empty);
                             w.WriteEndElement();
                         }
                         w.WriteEndElement();
