@@ -100,13 +100,12 @@ namespace EPiServerXFormSearchGadget.Controllers
                     default: 
                         break;
                 }
-                string controlName = key;
-                string input = Request[controlName];
+                string input = Request[key];
 
                 //The input name is something like SearchRequirement0_firstName, Input0_firstName, etc..
                 int searchIndex;
                 string searchControlName;
-                ControlNameQualifier nameQualifier = SearchInputHelper.DecodeControlName(controlName, out searchControlName, out searchIndex);
+                ControlNameQualifier nameQualifier = SearchInputHelper.DecodeControlName(key, out searchControlName, out searchIndex);
 
                 //We create an aggregate of all the elements that relate to a single field
                 //in the form.  An example:  User wants to search a field containing a date
